@@ -851,7 +851,7 @@ public class APIhandler : MonoBehaviour
             GameController.Instance.Default_AvailableSeriesCat = GameController.Instance.CurrentUserChannels.categories_SeriesStream;
         }
         yield return new WaitForSeconds(5f);
-        Dictionary<string, ChannelData> info = DataHandler.GetChannelInfo();
+        Dictionary<string, ServerAPIDATA> info = DataHandler.GetChannelInfo();
         if (info.ContainsKey(GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url))
         {
             info[GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url] = GameController.Instance.CurrentUserChannels;

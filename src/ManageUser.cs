@@ -71,7 +71,7 @@ public class ManageUser : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
                 else if (GameController.Instance.APIhandlerInstance.logininfo.user_info.status != "Active")
                 {
                     GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
-                    ToastManager.Show(GetComponent<APIhandler>().logininfo.user_info.message,
+                    ToastManager.Show(GameController.Instance.APIhandlerInstance.logininfo.user_info.message,
                     2, Color.white, Color.black, 36, null);
                     yield return www.error;
                 }

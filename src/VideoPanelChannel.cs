@@ -38,8 +38,7 @@ public class VideoPanelChannel : MonoBehaviour {
         else {
             // There is no wrap-around past the last channel. The index that was already
             // incremented is put back to the current channel's position, and nothing is played.
-            GameController.Instance.channelIndex =
-                GameController.Instance.CurrentCategories.availableChannel.IndexOf(mChannel);
+            GameController.Instance.channelIndex = GameController.Instance.channelIndex - 1;
         }
     }
 
@@ -48,8 +47,7 @@ public class VideoPanelChannel : MonoBehaviour {
         if (GameController.Instance.channelIndex < 0) {
             // Same rule at the start of the list: stepping below 0 restores the current channel's
             // index and plays nothing.
-            GameController.Instance.channelIndex =
-                GameController.Instance.CurrentCategories.availableChannel.IndexOf(mChannel);
+            GameController.Instance.channelIndex = GameController.Instance.channelIndex + 1;
         }
         else {
             mChannel = GameController.Instance.CurrentCategories
@@ -300,13 +298,13 @@ public class VideoPanelChannel : MonoBehaviour {
                                     GameController.Instance.EpgPrograme[i].title;
 
                                 // This moves guide wall-clock time to device local time by adding
-                                // (local now − guide-offset now). With a guide offset of +01:00 on
+                                // (local offset − guide offset). With a guide offset of +01:00 on
                                 // a device at +03:00, the difference is 2h, so a 12:00 start is
                                 // shown as 14:00.
                                 var startDt = Convert.ToDateTime(strCurStartTime)
-                                    .Add(DateTime.Now - (DateTime.UtcNow + timeSpan));
+                                    .Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) - timeSpan);
                                 var endDt = Convert.ToDateTime(strCureStopTime)
-                                    .Add(DateTime.Now - (DateTime.UtcNow + timeSpan));
+                                    .Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) - timeSpan);
                                 GameController.Instance.UIControllerInstance.NowProgrammeTime.text =
                                     startDt.ToString("HH:mm") + " / " + endDt.ToString("HH:mm");
                                 GameController.Instance.UIControllerInstance.objNowPlaying.SetActive(true);
@@ -410,9 +408,9 @@ public class VideoPanelChannel : MonoBehaviour {
                                     GameController.Instance.EpgPrograme[i + 1].title;
 
                                 var startDt = Convert.ToDateTime(strNextStartTime)
-                                    .Add(DateTime.Now - (DateTime.UtcNow + timeSpan));
+                                    .Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) - timeSpan);
                                 var endDt = Convert.ToDateTime(strnextStopTime)
-                                    .Add(DateTime.Now - (DateTime.UtcNow + timeSpan));
+                                    .Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) - timeSpan);
 
                                 GameController.Instance.UIControllerInstance.NextProgrammeTime.text =
                                     startDt.ToString("HH:mm") + " / " + endDt.ToString("HH:mm");
