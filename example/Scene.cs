@@ -148,6 +148,9 @@ public static class Scene
             go.AddComponent<Language>();
             go.AddComponent<ManageUser>();
             Label(Child("LoginImage", go), "Label", "(last used)");
+            OnMouseHandler hover = go.AddComponent<OnMouseHandler>();
+            Label(hover.MouseHoverPanel, "Label", "RIGHT-CLICK TO DELETE");
+            hover.MouseHoverPanel.SetActive(false);
             return go;
         });
         sh.ListItemPrefab = Prefab(sh.ListItemPrefab, "ListItem", () =>

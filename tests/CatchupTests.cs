@@ -9,9 +9,6 @@ using Xunit;
 /// </summary>
 public class CatchupTests : SceneTest
 {
-    static List<string> Texts(string list) =>
-        GameObject.Find(list).GetComponentsInChildren<Text>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.text).ToList();
-
     [Fact]
     public void CatchupPlaysAnArchivedProgramme()
     {

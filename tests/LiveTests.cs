@@ -11,9 +11,6 @@ using Xunit;
 /// </summary>
 public class LiveTests : SceneTest
 {
-    static List<string> Texts(string list) =>
-        GameObject.Find(list).GetComponentsInChildren<Text>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.text).ToList();
-
     /// <summary>
     /// The programme that the catalog's schedule runs now, its next one, and now's local times.
     /// </summary>
@@ -228,5 +225,6 @@ public class LiveTests : SceneTest
         Assert.Equal("", Game.UIControllerInstance.SearchChannel_Text.text);
         Do("click HOME", "click SWITCH USER", "hover alice");
         Assert.Equal(1.1f, Host.Find("alice").transform.parent.localScale.x, 3);
+        Assert.True(Shown("RIGHT-CLICK TO DELETE"));
     }
 }

@@ -51,6 +51,12 @@ public abstract class SceneTest : IDisposable
 
     protected static string Text(string name) => GameObject.Find(name).GetComponent<Text>().text;
 
+    /// <summary>
+    /// The texts shown in a list, in order.
+    /// </summary>
+    protected static List<string> Texts(string list) =>
+        GameObject.Find(list).GetComponentsInChildren<Text>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.text).ToList();
+
     protected static bool Shown(string nameOrText) => Host.Find(nameOrText) != null;
 
     protected static bool Printed(string text) => Host.Output.Any(line => line.Contains(text));

@@ -8,9 +8,6 @@ using Xunit;
 /// </summary>
 public class VodTests : SceneTest
 {
-    static List<string> Texts(string list) =>
-        GameObject.Find(list).GetComponentsInChildren<Text>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.text).ToList();
-
     [Fact]
     public void MoviesShowTheirDetailsPlayAndResume()
     {
@@ -63,6 +60,7 @@ public class VodTests : SceneTest
         Do("hover HARBOR WATCH", "click INFO", "wait 1");
         Assert.True(Shown("SeriesInfo"));
         Assert.Equal("Harbor Watch", Text("SeriesName"));
+        Assert.Equal(panel.Catalog.Series[0].Plot, Text("SeriesPlot"));
         Assert.Equal("2 SEASONS", Text("SeasonsText"));
         Do("click CLOSE", "click HARBOR WATCH", "wait 1");
         Assert.True(Shown("EpisodePanel"));

@@ -105,11 +105,6 @@ namespace UnityEngine
             Host.Print(message == null ? "Null" : message.ToString());
         }
 
-        public static void LogWarning(object message)
-        {
-            Host.Print("warning: " + message);
-        }
-
         public static void LogError(object message)
         {
             Host.Print("error: " + message);
@@ -195,20 +190,6 @@ namespace UnityEngine
         public static bool HasKey(string key)
         {
             return Data.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            if (Data.Remove(key))
-            {
-                Save();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            Data.Clear();
-            Save();
         }
     }
 
@@ -379,35 +360,6 @@ namespace UnityEngine
         public static Color white => new Color(1f, 1f, 1f, 1f);
         public static Color black => new Color(0f, 0f, 0f, 1f);
         public static Color red => new Color(1f, 0f, 0f, 1f);
-        public static Color green => new Color(0f, 1f, 0f, 1f);
-        public static Color blue => new Color(0f, 0f, 1f, 1f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-
-        public static bool operator ==(Color x, Color y)
-        {
-            return Math.Abs(x.r - y.r) < 1e-5f && Math.Abs(x.g - y.g) < 1e-5f && Math.Abs(x.b - y.b) < 1e-5f && Math.Abs(x.a - y.a) < 1e-5f;
-        }
-
-        public static bool operator !=(Color x, Color y)
-        {
-            return !(x == y);
-        }
-
-        public override bool Equals(object o)
-        {
-            return o is Color c && this == c;
-        }
-
-        public override int GetHashCode()
-        {
-            return (r, g, b, a).GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-        }
     }
 
     public struct Color32
@@ -456,8 +408,6 @@ namespace UnityEngine
         }
 
         public static Vector3 one => new Vector3(1f, 1f, 1f);
-        public static Vector3 zero => new Vector3(0f, 0f, 0f);
-
         public static Vector3 operator *(Vector3 v, float d)
         {
             return new Vector3(v.x * d, v.y * d, v.z * d);
@@ -468,31 +418,6 @@ namespace UnityEngine
             return v * d;
         }
 
-        public static bool operator ==(Vector3 p, Vector3 q)
-        {
-            float dx = p.x - q.x, dy = p.y - q.y, dz = p.z - q.z;
-            return dx * dx + dy * dy + dz * dz < 1e-10f;
-        }
-
-        public static bool operator !=(Vector3 p, Vector3 q)
-        {
-            return !(p == q);
-        }
-
-        public override bool Equals(object o)
-        {
-            return o is Vector3 v && this == v;
-        }
-
-        public override int GetHashCode()
-        {
-            return (x, y, z).GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
-        }
     }
 
     public struct Rect

@@ -20,11 +20,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
         public void RemoveAllListeners()
         {
             listeners.Clear();
@@ -53,11 +48,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
         }
 
         public void RemoveAllListeners()
@@ -276,7 +266,8 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            if (on && toggleGroup != null && !toggleGroup.allowSwitchOff)
+            // A group allows no switch-off, as Unity's by default.
+            if (on && toggleGroup != null)
             {
                 return;
             }
@@ -287,8 +278,6 @@ namespace UnityEngine.UI
     public class ToggleGroup : MonoBehaviour
     {
         internal readonly List<Toggle> toggles = new List<Toggle>();
-
-        public bool allowSwitchOff { get; set; }
 
         public IEnumerable<Toggle> ActiveToggles()
         {

@@ -166,11 +166,6 @@ namespace UnityEngine.Networking
             get { return isDone ? request.error : null; }
         }
 
-        public long responseCode
-        {
-            get { return isDone ? request.code : 0; }
-        }
-
         public void Dispose()
         {
         }
