@@ -73,33 +73,15 @@ public class ScreenHandler : MonoBehaviour
     {
         GameController gc = GameController.Instance;
         if (type == "Live")
-        {
-            ShowPanel(CatergoryListPanel);
-            Clear(LiveCategoryList);
-            foreach (Categories category in gc.Default_categories_LiveStream)
-                AddCategory(LiveCategoryList, category, category.availableChannel.Count, "LIVE");
-        }
+            OpenCategories(CatergoryListPanel, LiveCategoryList, gc.Default_categories_LiveStream, c => c.availableChannel.Count, "LIVE");
         else if (type == "Movie")
-        {
-            ShowPanel(MoviePanel);
-            Clear(MovieCategoryList);
-            foreach (Categories category in gc.Default_AvailableMovCat)
-                AddCategory(MovieCategoryList, category, category.availableChannel.Count, "MOVIE");
-        }
+            OpenCategories(MoviePanel, MovieCategoryList, gc.Default_AvailableMovCat, c => c.availableChannel.Count, "MOVIE");
         else if (type == "Series")
-        {
-            ShowPanel(SeriesPanel);
-            Clear(SeriesCategoryList);
-            foreach (Categories category in gc.Default_AvailableSeriesCat)
-                AddCategory(SeriesCategoryList, category, category.availableChannel_Stream.Count, "SERIES");
-        }
+            OpenCategories(SeriesPanel, SeriesCategoryList, gc.Default_AvailableSeriesCat, c => c.availableChannel_Stream.Count, "SERIES");
         else if (type == "Episode")
         {
-            ShowPanel(EpisodePanel);
-            Clear(SeasonList);
             Clear(EpisodeList);
-            foreach (Categories category in gc.Default_AvailableSessionCat)
-                AddCategory(SeasonList, category, category.availableEpisode.Count, "EPISODE");
+            OpenCategories(EpisodePanel, SeasonList, gc.Default_AvailableSessionCat, c => c.availableEpisode.Count, "EPISODE");
         }
         else if (type == "Catchup")
         {
@@ -114,9 +96,12 @@ public class ScreenHandler : MonoBehaviour
         }
     }
 
-    void AddCategory(GameObject list, Categories category, int count, string type)
+    void OpenCategories(GameObject panel, GameObject list, List<Categories> categories, Func<Categories, int> count, string type)
     {
-        Instantiate(CategoryPrefab, list.transform).GetComponent<Categorys>().Init(category.category_name, count.ToString(), category, type);
+        ShowPanel(panel);
+        Clear(list);
+        foreach (Categories category in categories)
+            Instantiate(CategoryPrefab, list.transform).GetComponent<Categorys>().Init(category.category_name, count(category).ToString(), category, type);
     }
 
     public void OpenChannelListPanel(Categories category)
