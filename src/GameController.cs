@@ -18,7 +18,7 @@ public class GameController : MonoBehaviour
 
     [Header("CURRENT ACCOUNT")]
     [HideInInspector] public USERDATA CurrentUserData;
-    [HideInInspector] public ServerAPIDATA CurrentUserChannels = new ServerAPIDATA();
+    [HideInInspector] public ServerAPIDATA CurrentUserChannels;
     [HideInInspector] public FAVDATA CurrentFavData;
     [HideInInspector] public EPGDATA CurrentEPGData;
     [HideInInspector] public Categories CurrentCategories;

@@ -6,13 +6,10 @@ namespace UMP
 {
     public class MediaTrackInfo
     {
-        public MediaTrackInfo(int id, string name)
+        public MediaTrackInfo(string name)
         {
-            Id = id;
             Name = name;
         }
-
-        public int Id { get; }
 
         public string Name { get; }
 
@@ -25,8 +22,8 @@ namespace UMP
     public class UniversalMediaPlayer : MonoBehaviour
     {
         public int intCounter, MS1intCounter, MS2intCounter, MS3intCounter, MS4intCounter;
-        readonly MediaTrackInfo[] spuTracks = { new MediaTrackInfo(-1, "Disable") };
-        readonly MediaTrackInfo[] audioTracks = { new MediaTrackInfo(-1, "Disable"), new MediaTrackInfo(1, "Track 1") };
+        readonly MediaTrackInfo[] spuTracks = { new MediaTrackInfo("Disable") };
+        readonly MediaTrackInfo[] audioTracks = { new MediaTrackInfo("Disable"), new MediaTrackInfo("Track 1") };
         MediaTrackInfo spuTrack, audioTrack;
         string playedPath;
         long positionMs;

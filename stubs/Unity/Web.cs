@@ -61,20 +61,12 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             request = new HttpGet(url);
         }
-
-        public string url { get; }
 
         public override bool keepWaiting
         {
             get { return !request.Done; }
-        }
-
-        public bool isDone
-        {
-            get { return request.Done; }
         }
 
         public byte[] bytes
