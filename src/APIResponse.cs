@@ -68,6 +68,10 @@ public class RecentWatchEpisode
 {
     public int SeriesStreamid;
     public float Seriestime;
+    /// <summary>
+    /// The episode's series; a file saved before it was kept reads it as 0.
+    /// </summary>
+    [System.Runtime.Serialization.OptionalField] public int Seriesid;
 }
 
 /// <summary>

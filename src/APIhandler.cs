@@ -49,7 +49,7 @@ public class APIhandler : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         BaseURL = link;
-        string url = link + "/" + loginApi + "username=" + userName + "&password=" + userPassword;
+        string url = link + "/" + loginApi + "username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(userPassword);
 
         using (WWW www = new WWW(url))
         {
@@ -199,13 +199,13 @@ public class APIhandler : MonoBehaviour
 
         BaseURL = baseUrl;
 
-        string url_live_categories = BaseURL + "/" + channelApi + "username=" + userName + "&password=" + userPassword + live_categories;
-        string url_movie_categories = BaseURL + "/" + channelApi + "username=" + userName + "&password=" + userPassword + movie_categories;
-        string url_series_categories = BaseURL + "/" + channelApi + "username=" + userName + "&password=" + userPassword + series_categories;
+        string url_live_categories = BaseURL + "/" + channelApi + "username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(userPassword) + live_categories;
+        string url_movie_categories = BaseURL + "/" + channelApi + "username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(userPassword) + movie_categories;
+        string url_series_categories = BaseURL + "/" + channelApi + "username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(userPassword) + series_categories;
 
-        string url_live_Stream = BaseURL + "/" + channelApi + "username=" + userName + "&password=" + userPassword + live_StreamAPI;
-        string url_movie_Stream = BaseURL + "/" + channelApi + "username=" + userName + "&password=" + userPassword + movie_StreamAPI;
-        string url_series_Stream = BaseURL + "/" + channelApi + "username=" + userName + "&password=" + userPassword + series_StreamAPI;
+        string url_live_Stream = BaseURL + "/" + channelApi + "username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(userPassword) + live_StreamAPI;
+        string url_movie_Stream = BaseURL + "/" + channelApi + "username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(userPassword) + movie_StreamAPI;
+        string url_series_Stream = BaseURL + "/" + channelApi + "username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(userPassword) + series_StreamAPI;
         //=================== Live Cat and Stream =====================================
 
 
@@ -236,7 +236,7 @@ public class APIhandler : MonoBehaviour
                     else
                     {
                         byte[] b = Decompress(www1.downloadHandler.data);
-                        string decompressed = System.Text.Encoding.ASCII.GetString(b);
+                        string decompressed = System.Text.Encoding.UTF8.GetString(b);
                         StartCoroutine(Processjson_ServerAPI(decompressed, "Live_Stream"));
                     }
                 }
@@ -271,7 +271,7 @@ public class APIhandler : MonoBehaviour
                     else
                     {
                         byte[] b = Decompress(www1.downloadHandler.data);
-                        string decompressed = System.Text.Encoding.ASCII.GetString(b);
+                        string decompressed = System.Text.Encoding.UTF8.GetString(b);
                         StartCoroutine(Processjson_ServerAPI(decompressed, "Movie_Stream"));
                     }
                 }
@@ -306,7 +306,7 @@ public class APIhandler : MonoBehaviour
                     else
                     {
                         byte[] b = Decompress(www1.downloadHandler.data);
-                        string decompressed = System.Text.Encoding.ASCII.GetString(b);
+                        string decompressed = System.Text.Encoding.UTF8.GetString(b);
                         StartCoroutine(Processjson_ServerAPI(decompressed, "Series_Stream"));
                     }
                 }
@@ -341,7 +341,7 @@ public class APIhandler : MonoBehaviour
                     else
                     {
                         byte[] b = Decompress(www1.downloadHandler.data);
-                        string decompressed = System.Text.Encoding.ASCII.GetString(b);
+                        string decompressed = System.Text.Encoding.UTF8.GetString(b);
                         StartCoroutine(Processjson_ServerAPI(decompressed, "Live_Cat"));
                     }
                 }
@@ -375,7 +375,7 @@ public class APIhandler : MonoBehaviour
                     else
                     {
                         byte[] b = Decompress(www1.downloadHandler.data);
-                        string decompressed = System.Text.Encoding.ASCII.GetString(b);
+                        string decompressed = System.Text.Encoding.UTF8.GetString(b);
                         StartCoroutine(Processjson_ServerAPI(decompressed, "Movie_Cat"));
                     }
                 }
@@ -414,7 +414,7 @@ public class APIhandler : MonoBehaviour
                     else
                     {
                         byte[] b = Decompress(www1.downloadHandler.data);
-                        string decompressed = System.Text.Encoding.ASCII.GetString(b);
+                        string decompressed = System.Text.Encoding.UTF8.GetString(b);
                         StartCoroutine(Processjson_ServerAPI(decompressed, "Series_Cat"));
                     }
                 }
@@ -708,7 +708,7 @@ public class APIhandler : MonoBehaviour
                 }
                 else
                 { availableChannel.episode_run_time = null; }
-                if (jsonString.Contains("episode_run_time"))
+                if (jsonString.Contains("category_id"))
                 {
                     if (jsonData[i]["category_id"] != null)
                     {
@@ -898,10 +898,10 @@ public class APIhandler : MonoBehaviour
             }
         }
         #endregion
-        #region Check If previously Recent play Episode not available now remove from RecentPlayData
+        #region Check If previously Recent play Episode's series not available now remove from RecentPlayData
         for (int i = 0; i < GameController.Instance.CurrentFavData.RecentWatchEpisode.Count; i++)
         {
-            if (GameController.Instance.CurrentUserChannels.available_episodes.Find(x => x.id == GameController.Instance.CurrentFavData.RecentWatchEpisode[i].SeriesStreamid.ToString()) == null)
+            if (GameController.Instance.CurrentUserChannels.available_channels_SeriesStream.Find(x => x.series_id == GameController.Instance.CurrentFavData.RecentWatchEpisode[i].Seriesid) == null)
             {
                 GameController.Instance.CurrentFavData.RecentWatchEpisode.Remove(GameController.Instance.CurrentFavData.RecentWatchEpisode[i]);
                 i--;
@@ -928,7 +928,7 @@ public class APIhandler : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         string baseurl = CreateURL();
-        string url = baseurl + "/" + loginApi + "username=" + GameController.Instance.CurrentUserData.user_info.username + "&password=" + GameController.Instance.CurrentUserData.user_info.password + "&action=get_vod_info&vod_id=" + streamId;
+        string url = baseurl + "/" + loginApi + "username=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "&password=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + "&action=get_vod_info&vod_id=" + streamId;
 
         using (UnityWebRequest www6 = UnityWebRequest.Get(url))
         {
@@ -969,7 +969,7 @@ public class APIhandler : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         string baseurl = CreateURL();
-        string url = baseurl + "/" + loginApi + "username=" + GameController.Instance.CurrentUserData.user_info.username + "&password=" + GameController.Instance.CurrentUserData.user_info.password + Series_EpisodeAPI + seriesID;
+        string url = baseurl + "/" + loginApi + "username=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "&password=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + Series_EpisodeAPI + seriesID;
 
         using (UnityWebRequest www6 = UnityWebRequest.Get(url))
         {
@@ -1053,7 +1053,7 @@ public class APIhandler : MonoBehaviour
                     }
                     else
                         availableChannel.custom_sid = null;
-                    if (!string.IsNullOrEmpty(jsonData["episodes"][i][j]["added"].ToString()))
+                    if (jsonData["episodes"][i][j]["added"] != null && !string.IsNullOrEmpty(jsonData["episodes"][i][j]["added"].ToString()))
                     {
                         if (jsonData["episodes"][i][j]["added"] != null)
                         {
@@ -1171,7 +1171,7 @@ public class APIhandler : MonoBehaviour
         GameController.Instance.DeleteEpgBinFile();
         WWWForm form = new WWWForm();
         string baseurl = CreateURL();
-        string url_EPG = baseurl + "/" + EPG_Api + "username=" + GameController.Instance.CurrentUserData.user_info.username + "&password=" + GameController.Instance.CurrentUserData.user_info.password;
+        string url_EPG = baseurl + "/" + EPG_Api + "username=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "&password=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password);
 
         using (UnityWebRequest www6 = UnityWebRequest.Get(url_EPG))
         {
@@ -1215,7 +1215,7 @@ public class APIhandler : MonoBehaviour
                     prog.start = programmeNodeList[i].SelectSingleNode("@start").Value;
                     prog.stop = programmeNodeList[i].SelectSingleNode("@stop").Value;
                     prog.title = programmeNodeList[i].SelectSingleNode("title").InnerText;
-                    prog.desc = programmeNodeList[i].SelectSingleNode("desc").InnerText;
+                    prog.desc = programmeNodeList[i].SelectSingleNode("desc")?.InnerText;
                     GameController.Instance.CurrentEPGData.epgProgramme.Add(prog);
                 }
             }
@@ -1245,7 +1245,7 @@ public class APIhandler : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         string baseurl = CreateURL();
-        string url_Catchup = baseurl + "/" + "player_api.php?username=" + GameController.Instance.CurrentUserData.user_info.username + "&password=" + GameController.Instance.CurrentUserData.user_info.password + "&action=get_simple_data_table&stream_id=" + streamid.ToString();
+        string url_Catchup = baseurl + "/" + "player_api.php?username=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "&password=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + "&action=get_simple_data_table&stream_id=" + streamid.ToString();
         using (WWW www = new WWW(url_Catchup))
         {
             yield return www;

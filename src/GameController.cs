@@ -124,7 +124,7 @@ public class GameController : MonoBehaviour
     /// </summary>
     public void CheckRecentWatch(string type)
     {
-        string account = CurrentUserData.user_info.username + "/" + CurrentUserData.user_info.password + "/";
+        string account = System.Uri.EscapeDataString(CurrentUserData.user_info.username) + "/" + System.Uri.EscapeDataString(CurrentUserData.user_info.password) + "/";
         if (type == "MOVIES")
         {
             RecentWatchMovies recent = CurrentFavData.RecentWatchMovies.Find(x => x.MovieStreamid == currentAvailableChannel.stream_id);
@@ -160,7 +160,7 @@ public class GameController : MonoBehaviour
             RecentWatchEpisode recent = CurrentFavData.RecentWatchEpisode.Find(x => x.SeriesStreamid.ToString() == currentEpisode.id);
             if (recent == null)
             {
-                recent = new RecentWatchEpisode { SeriesStreamid = int.Parse(currentEpisode.id) };
+                recent = new RecentWatchEpisode { SeriesStreamid = int.Parse(currentEpisode.id), Seriesid = currentAvailableSeries.series_id };
                 CurrentFavData.RecentWatchEpisode.Add(recent);
             }
             recent.Seriestime = UMP_Live.Time;

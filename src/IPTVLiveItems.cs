@@ -158,8 +158,9 @@ using System.IO;
                 WWW www = new WWW(url);
                 // Waits until the request finishes; the texture is read only after this.
                 yield return www;
-                // An empty response body leaves the default sprite in place and nothing is cached.
-                if (!string.IsNullOrEmpty(www.text))
+                // A failed request or an empty response body leaves the default sprite in place and
+                // nothing is cached.
+                if (string.IsNullOrEmpty(www.error) && !string.IsNullOrEmpty(www.text))
                 {
                     // The pivot (0,0) anchors the sprite at its bottom-left corner.
                     movieimg.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
@@ -298,6 +299,8 @@ using System.IO;
             GameController.Instance.UMP_Live.Play();
             GameController.Instance.GetComponent<VideoPanelChannel>().StartEpgPrcess(item);
             GameController.Instance.UMP_Live.intCounter = 0;
+            // Full screen plays this channel alone; the split-screen slots below stay as they are.
+            yield break;
         }
         else
         {
@@ -418,18 +421,18 @@ using System.IO;
         {
             if (api == "live")
             {
-                return GameController.Instance.CurrentUserData.server_info.serverurl + "/" + GameController.Instance.CurrentUserData.user_info.username + "/" + GameController.Instance.CurrentUserData.user_info.password + "/" + streamID;
+                return GameController.Instance.CurrentUserData.server_info.serverurl + "/" + System.Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "/" + System.Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + "/" + streamID;
             }
             else
             {
-                return GameController.Instance.CurrentUserData.server_info.serverurl + "/" + api + "/" + GameController.Instance.CurrentUserData.user_info.username + "/" + GameController.Instance.CurrentUserData.user_info.password + "/" + streamID + ".ts";
+                return GameController.Instance.CurrentUserData.server_info.serverurl + "/" + api + "/" + System.Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "/" + System.Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + "/" + streamID + ".ts";
             }
         }
         else
         {
             // The log line masks the user name and password with "***".
             Debug.Log(GameController.Instance.CurrentUserData.server_info.serverurl + "/" + api + "/***/***/" + streamID + PlayerPrefs.GetString("PlayerSteamFormat"));
-            return GameController.Instance.CurrentUserData.server_info.serverurl + "/" + api + "/" + GameController.Instance.CurrentUserData.user_info.username + "/" + GameController.Instance.CurrentUserData.user_info.password + "/" + streamID + PlayerPrefs.GetString("PlayerSteamFormat");
+            return GameController.Instance.CurrentUserData.server_info.serverurl + "/" + api + "/" + System.Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "/" + System.Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + "/" + streamID + PlayerPrefs.GetString("PlayerSteamFormat");
         }
     }
 }

@@ -129,8 +129,9 @@ using System.IO;
             {
                 WWW www = new WWW(url);
                 yield return www;
-                // An empty response keeps the default poster and writes no cache file.
-                if (!string.IsNullOrEmpty(www.text))
+                // A failed request or an empty response keeps the default poster and writes no cache
+                // file.
+                if (string.IsNullOrEmpty(www.error) && !string.IsNullOrEmpty(www.text))
                 {
                     movieimg.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
                     movieimg.gameObject.SetActive(true);

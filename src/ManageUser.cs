@@ -39,7 +39,7 @@ public class ManageUser : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
         WWWForm form = new WWWForm();
 
         string loginURL = "" + userdata.server_info.serverurl + "/" + GameController.Instance.APIhandlerInstance.loginApi + "username=" +
-            userdata.user_info.username + "&password=" + userdata.user_info.password;
+            System.Uri.EscapeDataString(userdata.user_info.username) + "&password=" + System.Uri.EscapeDataString(userdata.user_info.password);
 
         using (WWW www = new WWW(loginURL))
         {

@@ -266,7 +266,7 @@ public class ScreenHandler : MonoBehaviour
             Catchup item = listing;
             DateTime start = DateTime.ParseExact(item.start, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             long minutes = (long.Parse(item.stop_timestamp) - long.Parse(item.start_timestamp)) / 60;
-            string path = user.server_info.serverurl + "/timeshift/" + user.user_info.username + "/" + user.user_info.password + "/" + minutes + "/" + start.ToString("yyyy-MM-dd:HH-mm", CultureInfo.InvariantCulture) + "/" + streamid + ".ts";
+            string path = user.server_info.serverurl + "/timeshift/" + Uri.EscapeDataString(user.user_info.username) + "/" + Uri.EscapeDataString(user.user_info.password) + "/" + minutes + "/" + start.ToString("yyyy-MM-dd:HH-mm", CultureInfo.InvariantCulture) + "/" + streamid + ".ts";
             AddRow(CatchupProgrammeList, start.ToString("HH:mm") + " " + item.title, () => GameController.Instance.PlayFullScreen(item.title, path));
         }
     }

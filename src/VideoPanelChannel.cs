@@ -218,9 +218,10 @@ public class VideoPanelChannel : MonoBehaviour {
                     // get time span
                     strCurStartTimeSpan = GameController.Instance.EpgPrograme[i].start.Split(char.Parse(" "))[1];
                     // The offset text is split into sign+hours (first 3 chars) and minutes (next
-                    // 2). "+0100" gives "+01" → 1 hour and "00" → 0 minutes.
+                    // 2), the minutes taking the sign too. "+0100" gives "+01" → 1 hour and "00" →
+                    // 0 minutes; "-0330" gives −3 hours and −30 minutes.
                     var timeSpan = new TimeSpan(int.Parse(strCurStartTimeSpan.Substring(0, 3)),
-                        int.Parse(strCurStartTimeSpan.Substring(3, 2)), 0);
+                        int.Parse(strCurStartTimeSpan.Substring(0, 1) + strCurStartTimeSpan.Substring(3, 2)), 0);
 
                     strNextStartTime = GameController.Instance.EpgPrograme[i + 1].start.Split(char.Parse(" "))[0];
                     strnextStopTime = GameController.Instance.EpgPrograme[i + 1].stop.Split(char.Parse(" "))[0];
@@ -563,8 +564,8 @@ public class VideoPanelChannel : MonoBehaviour {
                       "***" + "/" +
                       streamID);
             return GameController.Instance.CurrentUserData.server_info.serverurl + "/" +
-                   GameController.Instance.CurrentUserData.user_info.username + "/" +
-                   GameController.Instance.CurrentUserData.user_info.password + "/" +
+                   Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "/" +
+                   Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + "/" +
                    streamID;
         }
 
@@ -579,8 +580,8 @@ public class VideoPanelChannel : MonoBehaviour {
         // value.
         return GameController.Instance.CurrentUserData.server_info.serverurl + "/" +
                api + "/" +
-               GameController.Instance.CurrentUserData.user_info.username + "/" +
-               GameController.Instance.CurrentUserData.user_info.password + "/" +
+               Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "/" +
+               Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + "/" +
                streamID + PlayerPrefs.GetString("PlayerSteamFormat");
     }
 }

@@ -13,7 +13,8 @@ public class AccountTests : SceneTest
     public void LoginAddsTheAccountFetchesTheListsAndInstallsTheGuide()
     {
         Assert.True(Shown("LoginPanel"));
-        Do("type UserName_InputField alice", "type Password_InputField alice123", "type Link_InputField " + panel.Url, "click LOGIN", "wait 1");
+        panel.Catalog.Accounts[0].Password = "p&ss word#1+2";
+        Do("type UserName_InputField alice", "type Password_InputField p&ss word#1+2", "type Link_InputField " + panel.Url, "click LOGIN", "wait 1");
         Assert.True(Shown("DialogProgress"));
         Host.Run(9);
 
@@ -25,6 +26,8 @@ public class AccountTests : SceneTest
         Assert.Equal(panel.Url, saved.server_info.serverurl);
         Assert.Equal("Developer", saved.user_info.nickName);
         Assert.Equal(GuideCount, DataHandler.GetEpgData("alice127.0.0.1").epgProgramme.Count);
+        Do("click LIVE TV", "click News", "click NEWS ONE");
+        Assert.Equal(panel.Url + "/alice/p%26ss%20word%231%2B2/101", Game.UMP_Live.Path);
     }
 
     [Theory]
@@ -46,7 +49,8 @@ public class AccountTests : SceneTest
     [Fact]
     public void SavedAccountsLogInFromTheCacheAndCanBeDeleted()
     {
-        Login();
+        panel.Catalog.Accounts[0].Password = "p&ss word#1+2";
+        Login("alice", "p&ss word#1+2");
         Restart(true);
         Assert.True(Shown("ManageUserPanel"));
         Assert.True(Shown("Home") && Shown("127.0.0.1") && Shown("alice") && Shown("(last used)"));
@@ -55,7 +59,7 @@ public class AccountTests : SceneTest
         Do("click alice", "wait 2");
         Assert.Equal(new[] { "Invalid username or password" }, Toasts());
 
-        panel.Catalog.Accounts.Find(a => a.Username == "alice").Password = "alice123";
+        panel.Catalog.Accounts.Find(a => a.Username == "alice").Password = "p&ss word#1+2";
         Do("click alice", "wait 5");
         Assert.Equal("EPG installed - " + GuideCount, Toasts().Last());
         Assert.DoesNotContain("Channels updated successfully", Toasts());
@@ -80,9 +84,10 @@ public class AccountTests : SceneTest
                 FavMovies = new List<AvailableChannel> { new AvailableChannel { stream_id = 1003, name = "Iron Bridge" }, new AvailableChannel { stream_id = 9999 } },
                 FavSeries = new List<AvailableChannel_Stream> { new AvailableChannel_Stream { series_id = 9999 } },
                 RecentWatchMovies = new List<RecentWatchMovies> { new RecentWatchMovies { MovieStreamid = 1002, Movietime = 5000 }, new RecentWatchMovies { MovieStreamid = 9998 } },
-                RecentWatchEpisode = new List<RecentWatchEpisode>()
+                RecentWatchEpisode = new List<RecentWatchEpisode> { new RecentWatchEpisode { SeriesStreamid = 50102, Seriesid = 501 }, new RecentWatchEpisode { SeriesStreamid = 9997, Seriesid = 9999 } }
             }
         });
+        panel.Catalog.Series.ForEach(s => s.EpisodeRunTime = null);
         Login();
 
         ServerAPIDATA cached = DataHandler.GetChannelInfo("alice127.0.0.1");
@@ -96,6 +101,7 @@ public class AccountTests : SceneTest
         Assert.Equal(new[] { 1003 }, fav.FavMovies.Select(m => m.stream_id));
         Assert.Empty(fav.FavSeries);
         Assert.Equal(new[] { 1002 }, fav.RecentWatchMovies.Select(m => m.MovieStreamid));
+        Assert.Equal(new[] { 50102 }, fav.RecentWatchEpisode.Select(e => e.SeriesStreamid));
         Assert.Equal(new[] { 1003 }, Game.CurrentUserChannels.categories_Movie[0].availableChannel.Select(m => m.stream_id));
     }
 
@@ -106,12 +112,14 @@ public class AccountTests : SceneTest
     {
         panel.Gzip = gzip;
         panel.NumberCategoryIds = numberIds;
+        panel.Catalog.Channels[0].Name = "Nouvelles Été";
         Login();
 
         Assert.Equal("Channels updated successfully", Toasts()[1]);
         Assert.Equal(new[] { 0, 3, 3, 2, 1 }, Game.CurrentUserChannels.categories_LiveStream.Select(c => c.availableChannel.Count));
         Assert.Equal(new[] { 0, 3, 2, 0 }, Game.CurrentUserChannels.categories_Movie.Select(c => c.availableChannel.Count));
         Assert.Equal("1", Game.CurrentUserChannels.categories_LiveStream[1].category_id);
+        Assert.Equal("Nouvelles Été", Game.CurrentUserChannels.available_channels_LiveStream[0].name);
     }
 
     [Fact]
@@ -152,6 +160,7 @@ public class AccountTests : SceneTest
     {
         Login();
         File.Delete(Path.Combine(data, "EPGDATABASE.bin"));
+        panel.Catalog.Schedules["news1.ex"][1].Desc = null;
         Host.Output.Clear();
         Do("click EPG", "wait 3");
 

@@ -90,6 +90,8 @@ public class LiveTests : SceneTest
         Assert.False(Shown("umpPlayerObj_Live"));
         Assert.False(Game.UMP_Live.IsPlaying);
         Assert.True(Printed("stop: " + panel.Url + "/alice/alice123/102"));
+        Do("click WORLD REPORT", "click NEXT", "wait 0.2", "click PREVIOUS", "wait 0.2");
+        Assert.EndsWith("/102", Game.UMP_Live.Path);
     }
 
     /// <summary>
@@ -152,6 +154,11 @@ public class LiveTests : SceneTest
         Assert.True(Printed("play: " + panel.Url + "/alice/alice123/101"));
         Assert.Equal(Schedule(panel.Catalog.Schedules["news1.ex"]).now, Game.MS2NowPlaying.text);
         Assert.Null(Game.UMP_Live.Path);
+
+        Host.Output.Clear();
+        Do("click HOME", "click LIVE TV", "click News", "click WORLD REPORT");
+        Assert.Equal(new[] { "play: " + panel.Url + "/alice/alice123/103" }, Host.Output.Where(line => line.StartsWith("play: ")));
+        Assert.Equal(0, PlayerPrefs.GetInt("ScreenNo"));
     }
 
     [Fact]

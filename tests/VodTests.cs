@@ -76,6 +76,8 @@ public class VodTests : SceneTest
         Do("click UMP_Live", "click BACK");
         float saved = DataHandler.GetFavData("alice127.0.0.1").RecentWatchEpisode.Single(r => r.SeriesStreamid == 50102).Seriestime;
         Assert.InRange(saved, 4000, 4300);
+        Game.ScreenHandlerInstance.CheckUpdation(true, false);
+        Host.Run(8);
         Do("click Low Tide");
         Assert.InRange(Game.UMP_Live.Time, saved, saved + 100);
     }

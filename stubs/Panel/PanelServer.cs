@@ -11,6 +11,7 @@ using System.Security;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 
 namespace Panel
@@ -18,6 +19,8 @@ namespace Panel
     public class PanelServer : IDisposable
     {
         static readonly JsonSerializerOptions JsonOut = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+        // The series list leaves out what a series has none of (a catalog value of null).
+        static readonly JsonSerializerOptions JsonOutSeries = new JsonSerializerOptions(JsonOut) { DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull };
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         static readonly string[] ListActions = { "get_live_categories", "get_vod_categories", "get_series_categories", "get_live_streams", "get_vod_streams", "get_series" };
         readonly HttpListener listener = new HttpListener();
@@ -114,7 +117,7 @@ namespace Panel
             Account account = c.Accounts.Find(a => a.Username == q["username"] && a.Password == q["password"]);
             if (path == "xmltv.php")
             {
-                return account == null ? Status(401) : (200, "application/xml", Encoding.ASCII.GetBytes(Xmltv(c)));
+                return account == null ? Status(401) : (200, "application/xml", Encoding.UTF8.GetBytes(Xmltv(c)));
             }
             if (path != "player_api.php")
             {
@@ -147,7 +150,7 @@ namespace Panel
             {
                 return Status(404);
             }
-            (int, string, byte[]) reply = Json(answer);
+            (int, string, byte[]) reply = Json(answer, action == "get_series" ? JsonOutSeries : JsonOut);
             if (Gzip && ListActions.Contains(action))
             {
                 MemoryStream packed = new MemoryStream();
@@ -160,9 +163,9 @@ namespace Panel
             return reply;
         }
 
-        static (int, string, byte[]) Json(object answer)
+        static (int, string, byte[]) Json(object answer, JsonSerializerOptions options = null)
         {
-            return (200, "application/json", Encoding.ASCII.GetBytes(JsonSerializer.Serialize(answer, JsonOut)));
+            return (200, "application/json", Encoding.UTF8.GetBytes(JsonSerializer.Serialize(answer, options ?? JsonOut)));
         }
 
         static long Unix(DateTime utc)
@@ -325,7 +328,7 @@ namespace Panel
                 {
                     xml.Append("<programme start=\"" + p.start.ToString("yyyyMMddHHmmss", Inv) + " +0000\" stop=\"" + p.stop.ToString("yyyyMMddHHmmss", Inv)
                         + " +0000\" channel=\"" + SecurityElement.Escape(ch.EpgId) + "\"><title>" + SecurityElement.Escape(p.slot.Title)
-                        + "</title><desc>" + SecurityElement.Escape(p.slot.Desc) + "</desc></programme>\n");
+                        + "</title>" + (p.slot.Desc == null ? "" : "<desc>" + SecurityElement.Escape(p.slot.Desc) + "</desc>") + "</programme>\n");
                 }
             }
             return xml.Append("</tv>\n").ToString();
