@@ -3,7 +3,7 @@ using UnityHost;
 using Xunit;
 
 /// <summary>
-/// J1 to J5: log in, saved accounts, the cached lists, the dashboard and the guide.
+/// Log in, saved accounts, the cached lists, the dashboard and the guide.
 /// </summary>
 public class AccountTests : SceneTest
 {

@@ -5,7 +5,7 @@ using UnityHost;
 using Xunit;
 
 /// <summary>
-/// J13 and J14: catch-up from the archive, and the about links.
+/// Catch-up from the archive, and the about links.
 /// </summary>
 public class CatchupTests : SceneTest
 {

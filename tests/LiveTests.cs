@@ -6,7 +6,7 @@ using UnityHost;
 using Xunit;
 
 /// <summary>
-/// J6 to J10, J15, J16: live lists, the player, multi-screen, the guide panel, the player's tools,
+/// Live lists, the player, multi-screen, the guide panel, the player's tools,
 /// keyboard focus and hover; rule tests of now/next.
 /// </summary>
 public class LiveTests : SceneTest

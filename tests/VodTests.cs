@@ -4,7 +4,7 @@ using UnityHost;
 using Xunit;
 
 /// <summary>
-/// J11 and J12: movies and series, their info, playing and resuming.
+/// Movies and series, their info, playing and resuming.
 /// </summary>
 public class VodTests : SceneTest
 {
