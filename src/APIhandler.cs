@@ -47,7 +47,6 @@ public class APIhandler : MonoBehaviour
 
     IEnumerator Login(string userName, string userPassword, string link, string nickName)
     {
-        WWWForm form = new WWWForm();
         BaseURL = link;
         string url = link + "/" + loginApi + "username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(userPassword);
 
@@ -195,8 +194,6 @@ public class APIhandler : MonoBehaviour
         GetComponent<UIController>().ProgressBar.SetActive(false);
         GameController.Instance.IsUpdationCompleted = false;
         UpdateDdialog = DialogManager.ShowProgressLinear(GetComponent<Language>().RefreshLoaderPopup, GetComponent<Language>().RefreshLoaderPopupHeader, MaterialIconHelper.GetIcon(MaterialIconEnum.HOURGLASS_EMPTY), false);
-        WWWForm form = new WWWForm();
-
         BaseURL = baseUrl;
 
         string url_live_categories = BaseURL + "/" + channelApi + "username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(userPassword) + live_categories;
@@ -926,7 +923,6 @@ public class APIhandler : MonoBehaviour
 
     public IEnumerator Movie_Info(string streamId)
     {
-        WWWForm form = new WWWForm();
         string baseurl = CreateURL();
         string url = baseurl + "/" + loginApi + "username=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "&password=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + "&action=get_vod_info&vod_id=" + streamId;
 
@@ -967,7 +963,6 @@ public class APIhandler : MonoBehaviour
     //=================================Series Episode================================================================================
     public IEnumerator GetEpisode(string seriesID)
     {
-        WWWForm form = new WWWForm();
         string baseurl = CreateURL();
         string url = baseurl + "/" + loginApi + "username=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "&password=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + Series_EpisodeAPI + seriesID;
 
@@ -1169,7 +1164,6 @@ public class APIhandler : MonoBehaviour
     {
         EpgLoaderDialog = DialogManager.ShowProgressLinear(GetComponent<Language>().EpgLoader, GetComponent<Language>().EpgPopupHeader, MaterialIconHelper.GetIcon(MaterialIconEnum.HOURGLASS_EMPTY), false);
         GameController.Instance.DeleteEpgBinFile();
-        WWWForm form = new WWWForm();
         string baseurl = CreateURL();
         string url_EPG = baseurl + "/" + EPG_Api + "username=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "&password=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password);
 
@@ -1243,7 +1237,6 @@ public class APIhandler : MonoBehaviour
     }
     public IEnumerator Catchup(int streamid, string name)
     {
-        WWWForm form = new WWWForm();
         string baseurl = CreateURL();
         string url_Catchup = baseurl + "/" + "player_api.php?username=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.username) + "&password=" + Uri.EscapeDataString(GameController.Instance.CurrentUserData.user_info.password) + "&action=get_simple_data_table&stream_id=" + streamid.ToString();
         using (WWW www = new WWW(url_Catchup))

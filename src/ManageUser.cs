@@ -36,8 +36,6 @@ public class ManageUser : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
 
     IEnumerator Login()
     {
-        WWWForm form = new WWWForm();
-
         string loginURL = "" + userdata.server_info.serverurl + "/" + GameController.Instance.APIhandlerInstance.loginApi + "username=" +
             System.Uri.EscapeDataString(userdata.user_info.username) + "&password=" + System.Uri.EscapeDataString(userdata.user_info.password);
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's small services and value types: Input, KeyCode, Screen, Application, PlayerPrefs, Debug, JsonUtility, Color, Color32, Vector2, Vector3, Rect, Resolution, Font, Sprite, Texture2D, WWWForm.
+// Stand-in for Unity's small services and value types: Input, KeyCode, Screen, Application, PlayerPrefs, Debug, JsonUtility, Color, Color32, Vector2, Vector3, Rect, Resolution, Font, Sprite, Texture2D.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -494,9 +494,5 @@ namespace UnityEngine
         {
             return new Sprite { texture = texture, rect = rect };
         }
-    }
-
-    public class WWWForm
-    {
     }
 }
