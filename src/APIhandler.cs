@@ -1145,7 +1145,7 @@ public class APIhandler : MonoBehaviour
         if (PlayerPrefs.GetInt("PlayerChannelAutoUpdate") == 0)
         {
             //Auto Update On Check If Day Passed Or Not
-            if (int.Parse((DateTime.Now - DateTime.Parse(PlayerPrefs.GetString("ChannelAutoUpdate"))).Days.ToString()) / 1 >= 1)
+            if ((DateTime.Now - DateTime.Parse(PlayerPrefs.GetString("ChannelAutoUpdate"))).Days >= 1)
             {
                 GameController.Instance.ScreenHandlerInstance.CheckUpdation(true, true);
             }

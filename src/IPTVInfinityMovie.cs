@@ -24,11 +24,8 @@ public class IPTVInfinityMovie : SingletonMono<IPTVInfinityMovie>
 
     public void Reload()
     {
-        // The count is round-tripped through a string, so TryParse always succeeds and the
-        // fallback of 100 applies only if the count were negative, which a List count never is.
-        string totalMovieStr = MoviesChannel.Count.ToString();
-        int total = 0;
-        if (!int.TryParse(totalMovieStr, out total)) total = 100;
+        // The fallback of 100 applies only if the count were negative, which a List count never is.
+        int total = MoviesChannel.Count;
         if (total < 0) total = 100;
         this.totalItem = total;
 

@@ -24,11 +24,8 @@ public class IPTVInfinitySeries : SingletonMono<IPTVInfinitySeries>
 
     public void Reload()
     {
-        // The count is round-tripped through a string, so TryParse always succeeds and 100 is only
-        // a fallback for a negative count.
-        string totalSeriesStr = TSeries.Count.ToString();
-        int total = 0;
-        if (!int.TryParse(totalSeriesStr, out total)) total = 100;
+        // 100 is only a fallback for a negative count.
+        int total = TSeries.Count;
         if (total < 0) total = 100;
         this.totalItem = total;
 

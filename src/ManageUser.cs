@@ -36,7 +36,7 @@ public class ManageUser : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
 
     IEnumerator Login()
     {
-        string loginURL = "" + userdata.server_info.serverurl + "/" + GameController.Instance.APIhandlerInstance.loginApi + "username=" +
+        string loginURL = userdata.server_info.serverurl + "/" + GameController.Instance.APIhandlerInstance.loginApi + "username=" +
             System.Uri.EscapeDataString(userdata.user_info.username) + "&password=" + System.Uri.EscapeDataString(userdata.user_info.password);
 
         using (WWW www = new WWW(loginURL))

@@ -177,7 +177,7 @@ public class UIController : MonoBehaviour
         {
             // Expects a Unix time in seconds; text that is not a number throws here.
             double doubleData = Double.Parse(exp);
-            Dasboard_ExpDateTxt.text = GameController.Instance.Expiration + UnixTimeStampToDateTime(doubleData).ToString("MMMM dd,yyyy"); ;
+            Dasboard_ExpDateTxt.text = GameController.Instance.Expiration + UnixTimeStampToDateTime(doubleData).ToString("MMMM dd,yyyy");
         }
     }
 

@@ -212,19 +212,19 @@ public class VideoPanelChannel : MonoBehaviour {
                     // Each start/stop value must be "timestamp offset" separated by a space. Index
                     // [0] is the timestamp and [1] is the offset. A value without a space throws
                     // IndexOutOfRange, which the catch below shows as a toast.
-                    strCurStartTime = GameController.Instance.EpgPrograme[i].start.Split(char.Parse(" "))[0];
-                    strCureStopTime = GameController.Instance.EpgPrograme[i].stop.Split(char.Parse(" "))[0];
+                    strCurStartTime = GameController.Instance.EpgPrograme[i].start.Split(' ')[0];
+                    strCureStopTime = GameController.Instance.EpgPrograme[i].stop.Split(' ')[0];
 
                     // get time span
-                    strCurStartTimeSpan = GameController.Instance.EpgPrograme[i].start.Split(char.Parse(" "))[1];
+                    strCurStartTimeSpan = GameController.Instance.EpgPrograme[i].start.Split(' ')[1];
                     // The offset text is split into sign+hours (first 3 chars) and minutes (next
                     // 2), the minutes taking the sign too. "+0100" gives "+01" → 1 hour and "00" →
                     // 0 minutes; "-0330" gives −3 hours and −30 minutes.
                     var timeSpan = new TimeSpan(int.Parse(strCurStartTimeSpan.Substring(0, 3)),
                         int.Parse(strCurStartTimeSpan.Substring(0, 1) + strCurStartTimeSpan.Substring(3, 2)), 0);
 
-                    strNextStartTime = GameController.Instance.EpgPrograme[i + 1].start.Split(char.Parse(" "))[0];
-                    strnextStopTime = GameController.Instance.EpgPrograme[i + 1].stop.Split(char.Parse(" "))[0];
+                    strNextStartTime = GameController.Instance.EpgPrograme[i + 1].start.Split(' ')[0];
+                    strnextStopTime = GameController.Instance.EpgPrograme[i + 1].stop.Split(' ')[0];
 
                     // Both sides are fixed-width 14-digit yyyyMMddHHmmss numbers, so numeric order
                     // matches time order, and a double holds 14-digit integers exactly. "Now" is
