@@ -286,27 +286,27 @@ public class Categories
     /// </summary>
     public void Init(List<AvailableChannel> channels)
     {
-        ChannelbyCatergrioes(channels);
+        ChannelByCategories(channels);
     }
     public void Init(List<AvailableChannel_Stream> channels)
     {
-        ChannelbyCatergrioes(channels);
+        ChannelByCategories(channels);
     }
     public void Init(List<Episode> channels)
     {
-        ChannelbyCatergrioes(channels);
+        ChannelByCategories(channels);
     }
-    void ChannelbyCatergrioes(List<AvailableChannel> channels)
+    void ChannelByCategories(List<AvailableChannel> channels)
     {
         // Match is exact string equality on category_id, so "5" and "05" are different categories;
         // no matches gives an empty list.
         availableChannel = channels.FindAll(x => x.category_id == category_id);
     }
-    void ChannelbyCatergrioes(List<AvailableChannel_Stream> channels)
+    void ChannelByCategories(List<AvailableChannel_Stream> channels)
     {
         availableChannel_Stream = channels.FindAll(x => x.category_id == category_id);
     }
-    void ChannelbyCatergrioes(List<Episode> channels)
+    void ChannelByCategories(List<Episode> channels)
     {
         // Episodes are matched by season number as text against category_id, e.g. season 2 matches
         // a season category whose category_id is "2".

@@ -30,7 +30,7 @@ public class APIhandler : MonoBehaviour
 
     public USERDATA logininfo;
 
-    [HideInInspector] DialogProgress UpdateDdialog, EpgLoaderDialog;
+    [HideInInspector] DialogProgress UpdateDialog, EpgLoaderDialog;
     void Start()
     {
     }
@@ -193,7 +193,7 @@ public class APIhandler : MonoBehaviour
     {
         GetComponent<UIController>().ProgressBar.SetActive(false);
         GameController.Instance.IsUpdationCompleted = false;
-        UpdateDdialog = DialogManager.ShowProgressLinear(GetComponent<Language>().RefreshLoaderPopup, GetComponent<Language>().RefreshLoaderPopupHeader, MaterialIconHelper.GetIcon(MaterialIconEnum.HOURGLASS_EMPTY), false);
+        UpdateDialog = DialogManager.ShowProgressLinear(GetComponent<Language>().RefreshLoaderPopup, GetComponent<Language>().RefreshLoaderPopupHeader, MaterialIconHelper.GetIcon(MaterialIconEnum.HOURGLASS_EMPTY), false);
         BaseURL = baseUrl;
 
         string url_live_categories = BaseURL + "/" + channelApi + "username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(userPassword) + live_categories;
@@ -213,7 +213,7 @@ public class APIhandler : MonoBehaviour
 
             if (www1.isNetworkError || www1.isHttpError)
             {
-                UpdateDdialog.Hide();
+                UpdateDialog.Hide();
                 ToastManager.Show(www1.error, 2, Color.white, Color.black, 36, null);
                 Debug.Log(www1.error);
                 PlayerPrefs.SetString("ChannelAutoUpdate", System.DateTime.Now.AddDays(-1).ToString());
@@ -248,7 +248,7 @@ public class APIhandler : MonoBehaviour
 
             if (www1.isNetworkError || www1.isHttpError)
             {
-                UpdateDdialog.Hide();
+                UpdateDialog.Hide();
                 ToastManager.Show(www1.error, 2, Color.white, Color.black, 36, null);
                 Debug.Log(www1.error);
                 PlayerPrefs.SetString("ChannelAutoUpdate", System.DateTime.Now.AddDays(-1).ToString());
@@ -283,7 +283,7 @@ public class APIhandler : MonoBehaviour
 
             if (www1.isNetworkError || www1.isHttpError)
             {
-                UpdateDdialog.Hide();
+                UpdateDialog.Hide();
                 ToastManager.Show(www1.error, 2, Color.white, Color.black, 36, null);
                 Debug.Log(www1.error);
                 PlayerPrefs.SetString("ChannelAutoUpdate", System.DateTime.Now.AddDays(-1).ToString());
@@ -318,7 +318,7 @@ public class APIhandler : MonoBehaviour
 
             if (www1.isNetworkError || www1.isHttpError)
             {
-                UpdateDdialog.Hide();
+                UpdateDialog.Hide();
                 ToastManager.Show(www1.error, 2, Color.white, Color.black, 36, null);
                 Debug.Log(www1.error);
                 PlayerPrefs.SetString("ChannelAutoUpdate", System.DateTime.Now.AddDays(-1).ToString());
@@ -352,7 +352,7 @@ public class APIhandler : MonoBehaviour
 
             if (www1.isNetworkError || www1.isHttpError)
             {
-                UpdateDdialog.Hide();
+                UpdateDialog.Hide();
                 ToastManager.Show(www1.error, 2, Color.white, Color.black, 36, null);
                 Debug.Log(www1.error);
                 PlayerPrefs.SetString("ChannelAutoUpdate", System.DateTime.Now.AddDays(-1).ToString());
@@ -387,7 +387,7 @@ public class APIhandler : MonoBehaviour
 
             if (www1.isNetworkError || www1.isHttpError)
             {
-                UpdateDdialog.Hide();
+                UpdateDialog.Hide();
                 ToastManager.Show(www1.error, 2, Color.white, Color.black, 36, null);
                 Debug.Log(www1.error);
                 PlayerPrefs.SetString("ChannelAutoUpdate", System.DateTime.Now.AddDays(-1).ToString());
@@ -910,7 +910,7 @@ public class APIhandler : MonoBehaviour
         favinfo[GameController.Instance.CurrentUserData.user_info.username + GameController.Instance.CurrentUserData.server_info.url] = GameController.Instance.CurrentFavData;
         DataHandler.SaveFav(favinfo);
         yield return new WaitForSeconds(1f);
-        UpdateDdialog.Hide();
+        UpdateDialog.Hide();
         ToastManager.Show(GetComponent<Language>().RefreshSuccessToastPopup, 2, Color.white, Color.black, 36, null);
         PlayerPrefs.SetString("ChannelAutoUpdate", System.DateTime.Now.ToString());
         GameController.Instance.IsUpdationCompleted = true;

@@ -22,7 +22,7 @@ public class Categorys : MonoBehaviour
 
     private Categories mCategories;
 
-    private List<AvailableChannel> mCatchupCahnnels;
+    private List<AvailableChannel> mCatchupChannels;
 
     private List<Catchup> mCatchupDate;
 
@@ -92,7 +92,7 @@ public class Categorys : MonoBehaviour
 
     public void InitCatchup(string categoryName, string categoryChannelNumber, List<AvailableChannel> mCatchup)
     {
-        mCatchupCahnnels = mCatchup;
+        mCatchupChannels = mCatchup;
         categoryNameTxt.text = categoryName;
         categoryChannelNumberTxt.text = categoryChannelNumber ;
         // The name is captured in the closure so each button reports its own category name.
@@ -102,11 +102,11 @@ public class Categorys : MonoBehaviour
     private void SetCatchupChannel(string name)
     {
         GameController.Instance.CatchupCatName = name;
-        GameController.Instance.ScreenHandlerInstance.CurrentCatchupCat = mCatchupCahnnels;
+        GameController.Instance.ScreenHandlerInstance.CurrentCatchupCat = mCatchupChannels;
         GameController.Instance.UIControllerInstance.SearchCatchupInputField.onValueChanged.RemoveAllListeners();
         GameController.Instance.UIControllerInstance.SearchCatchupInputField.text = null;
         GameController.Instance.ScreenHandlerInstance.AddListnerInputfield("CatchupCategory");
-        GameController.Instance.ScreenHandlerInstance.OpenCatchupCategryListPanel(mCatchupCahnnels);
+        GameController.Instance.ScreenHandlerInstance.OpenCatchupCategryListPanel(mCatchupChannels);
         StartCoroutine(GameController.Instance.ScreenHandlerInstance.CheckCurrentSelectedCat(this.gameObject));
     }
 

@@ -60,7 +60,7 @@ using System.IO;
             // A channel with no icon gets the default sprite directly and starts no download.
             if (!string.IsNullOrEmpty(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5].stream_icon))
             {
-                StartCoroutine(GetSprite_MoviePoster(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5].stream_icon, avatar1));
+                StartCoroutine(GetSprite_ChannelIcon(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5].stream_icon, avatar1));
             }
             else
             {
@@ -78,7 +78,7 @@ using System.IO;
                 text2.text = SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 1].name.ToUpper();
                 if (!string.IsNullOrEmpty(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 1].stream_icon))
                 {
-                    StartCoroutine(GetSprite_MoviePoster(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 1].stream_icon, avatar2));
+                    StartCoroutine(GetSprite_ChannelIcon(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 1].stream_icon, avatar2));
                 }
                 else
                 {
@@ -96,7 +96,7 @@ using System.IO;
                 text3.text = SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 2].name.ToUpper();
                 if (!string.IsNullOrEmpty(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 2].stream_icon))
                 {
-                    StartCoroutine(GetSprite_MoviePoster(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 2].stream_icon, avatar3));
+                    StartCoroutine(GetSprite_ChannelIcon(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 2].stream_icon, avatar3));
                 }
                 else
                 {
@@ -114,7 +114,7 @@ using System.IO;
                 text4.text = SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 3].name.ToUpper();
                 if (!string.IsNullOrEmpty(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 3].stream_icon))
                 {
-                    StartCoroutine(GetSprite_MoviePoster(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 3].stream_icon, avatar4));
+                    StartCoroutine(GetSprite_ChannelIcon(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 3].stream_icon, avatar4));
                 }
                 else
                 {
@@ -132,7 +132,7 @@ using System.IO;
                 text5.text = SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 4].name.ToUpper();
                 if (!string.IsNullOrEmpty(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 4].stream_icon))
                 {
-                    StartCoroutine(GetSprite_MoviePoster(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 4].stream_icon, avatar5));
+                    StartCoroutine(GetSprite_ChannelIcon(SingletonMono<IPTVInfinityLive>.Instance.TLive[Index * 5 + 4].stream_icon, avatar5));
                 }
                 else
                 {
@@ -150,9 +150,9 @@ using System.IO;
         /// Shows the default sprite first, then fills the image from the on-disk cache if present,
         /// otherwise downloads it and writes it to the cache.
         /// </summary>
-        IEnumerator GetSprite_MoviePoster(string url, Image movieimg)
+        IEnumerator GetSprite_ChannelIcon(string url, Image channelimg)
         {
-            movieimg.sprite = spriteDefault;
+            channelimg.sprite = spriteDefault;
             if (!GetImagesFromResources(url))
             {
                 WWW www = new WWW(url);
@@ -163,8 +163,8 @@ using System.IO;
                 if (string.IsNullOrEmpty(www.error) && !string.IsNullOrEmpty(www.text))
                 {
                     // The pivot (0,0) anchors the sprite at its bottom-left corner.
-                    movieimg.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
-                    movieimg.gameObject.SetActive(true);
+                    channelimg.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+                    channelimg.gameObject.SetActive(true);
                     // Saving runs as its own coroutine so the sprite is assigned before the PNG is
                     // encoded and written.
                     StartCoroutine(SaveImageInResources(www.texture, url));
@@ -191,8 +191,8 @@ using System.IO;
                 tex.LoadImage(pngBytes);
                 tex.Apply();
 
-                movieimg.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0));
-                movieimg.gameObject.SetActive(true);
+                channelimg.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0));
+                channelimg.gameObject.SetActive(true);
             }
         }
 

@@ -112,7 +112,7 @@ public class UIController : MonoBehaviour
 
     [SerializeField] public GameObject ProgressBar;
 
-    [HideInInspector] int intC;
+    [HideInInspector] int intIdleTicks;
 
     //#########################################################################
 
@@ -283,14 +283,14 @@ public class UIController : MonoBehaviour
         InvokeRepeating("DisblePlayerToolPanel", 5.0f, 1f);
         // Resetting the count restarts the idle delay; calling this again without a cancel adds a
         // second repeating timer.
-        intC = 0;
+        intIdleTicks = 0;
     }
 
     public void DisblePlayerToolPanel()
     {
-        intC++;
+        intIdleTicks++;
         // The sixth tick hides every tools panel and stops the timer.
-        if (intC > 5)
+        if (intIdleTicks > 5)
         {
             CancelInvoke("DisblePlayerToolPanel");
             playerToolsPanel.SetActive(false);

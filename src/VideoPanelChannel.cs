@@ -21,10 +21,10 @@ public class VideoPanelChannel : MonoBehaviour {
     private AvailableChannel mChannelMS4;
 
     private AvailableChannel mChannel;
-    private string strCureStopTime;
+    private string strCurStopTime;
     private string strCurStartTime;
     private string strCurStartTimeSpan;
-    private string strnextStopTime;
+    private string strNextStopTime;
     private string strNextStartTime;
 
     public void PlayNextChannel() {
@@ -206,14 +206,14 @@ public class VideoPanelChannel : MonoBehaviour {
                 // whatever they showed before.
                 for (var i = 0; i < GameController.Instance.EpgPrograme.Count - 1; i++) {
                     strCurStartTime = "";
-                    strCureStopTime = "";
+                    strCurStopTime = "";
                     strNextStartTime = "";
-                    strnextStopTime = "";
+                    strNextStopTime = "";
                     // Each start/stop value must be "timestamp offset" separated by a space. Index
                     // [0] is the timestamp and [1] is the offset. A value without a space throws
                     // IndexOutOfRange, which the catch below shows as a toast.
                     strCurStartTime = GameController.Instance.EpgPrograme[i].start.Split(' ')[0];
-                    strCureStopTime = GameController.Instance.EpgPrograme[i].stop.Split(' ')[0];
+                    strCurStopTime = GameController.Instance.EpgPrograme[i].stop.Split(' ')[0];
 
                     // get time span
                     strCurStartTimeSpan = GameController.Instance.EpgPrograme[i].start.Split(' ')[1];
@@ -224,7 +224,7 @@ public class VideoPanelChannel : MonoBehaviour {
                         int.Parse(strCurStartTimeSpan.Substring(0, 1) + strCurStartTimeSpan.Substring(3, 2)), 0);
 
                     strNextStartTime = GameController.Instance.EpgPrograme[i + 1].start.Split(' ')[0];
-                    strnextStopTime = GameController.Instance.EpgPrograme[i + 1].stop.Split(' ')[0];
+                    strNextStopTime = GameController.Instance.EpgPrograme[i + 1].stop.Split(' ')[0];
 
                     // Both sides are fixed-width 14-digit yyyyMMddHHmmss numbers, so numeric order
                     // matches time order, and a double holds 14-digit integers exactly. "Now" is
@@ -232,7 +232,7 @@ public class VideoPanelChannel : MonoBehaviour {
                     // inclusive, so at a boundary instant the earlier entry in list order wins,
                     // because the loop breaks on the first match.
                     if (double.Parse(strCurStartTime) <= double.Parse((DateTime.UtcNow + timeSpan).ToString("yyyyMMddHHmmss"))) {
-                        if (double.Parse(strCureStopTime) >= double.Parse((DateTime.UtcNow + timeSpan).ToString("yyyyMMddHHmmss"))) {
+                        if (double.Parse(strCurStopTime) >= double.Parse((DateTime.UtcNow + timeSpan).ToString("yyyyMMddHHmmss"))) {
                             // Digits are reshaped from yyyyMMddHHmmss to "yyyy/MM/dd HH:mm:ss" so
                             // Convert.ToDateTime can parse them with the current culture. Each
                             // value must be at least 14 characters, or Substring throws.
@@ -242,12 +242,12 @@ public class VideoPanelChannel : MonoBehaviour {
                                               strCurStartTime.Substring(8, 2) + ":" +
                                               strCurStartTime.Substring(10, 2) + ":" +
                                               strCurStartTime.Substring(12, 2);
-                            strCureStopTime = strCureStopTime.Substring(0, 4) + "/" +
-                                              strCureStopTime.Substring(4, 2) + "/" +
-                                              strCureStopTime.Substring(6, 2) + " " +
-                                              strCureStopTime.Substring(8, 2) + ":" +
-                                              strCureStopTime.Substring(10, 2) + ":" +
-                                              strCureStopTime.Substring(12, 2);
+                            strCurStopTime = strCurStopTime.Substring(0, 4) + "/" +
+                                              strCurStopTime.Substring(4, 2) + "/" +
+                                              strCurStopTime.Substring(6, 2) + " " +
+                                              strCurStopTime.Substring(8, 2) + ":" +
+                                              strCurStopTime.Substring(10, 2) + ":" +
+                                              strCurStopTime.Substring(12, 2);
 
                             strNextStartTime = strNextStartTime.Substring(0, 4) + "/" +
                                                strNextStartTime.Substring(4, 2) + "/" +
@@ -255,12 +255,12 @@ public class VideoPanelChannel : MonoBehaviour {
                                                strNextStartTime.Substring(8, 2) + ":" +
                                                strNextStartTime.Substring(10, 2) + ":" +
                                                strNextStartTime.Substring(12, 2);
-                            strnextStopTime = strnextStopTime.Substring(0, 4) + "/" +
-                                              strnextStopTime.Substring(4, 2) + "/" +
-                                              strnextStopTime.Substring(6, 2) + " " +
-                                              strnextStopTime.Substring(8, 2) + ":" +
-                                              strnextStopTime.Substring(10, 2) + ":" +
-                                              strnextStopTime.Substring(12, 2);
+                            strNextStopTime = strNextStopTime.Substring(0, 4) + "/" +
+                                              strNextStopTime.Substring(4, 2) + "/" +
+                                              strNextStopTime.Substring(6, 2) + " " +
+                                              strNextStopTime.Substring(8, 2) + ":" +
+                                              strNextStopTime.Substring(10, 2) + ":" +
+                                              strNextStopTime.Substring(12, 2);
 
                             // An empty title shows the placeholder and hides the block. The
                             // sliders are left at the 0 set at the top, so the per-second tick
@@ -304,7 +304,7 @@ public class VideoPanelChannel : MonoBehaviour {
                                 // shown as 14:00.
                                 var startDt = Convert.ToDateTime(strCurStartTime)
                                     .Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) - timeSpan);
-                                var endDt = Convert.ToDateTime(strCureStopTime)
+                                var endDt = Convert.ToDateTime(strCurStopTime)
                                     .Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) - timeSpan);
                                 GameController.Instance.UIControllerInstance.NowProgrammeTime.text =
                                     startDt.ToString("HH:mm") + " / " + endDt.ToString("HH:mm");
@@ -410,7 +410,7 @@ public class VideoPanelChannel : MonoBehaviour {
 
                                 var startDt = Convert.ToDateTime(strNextStartTime)
                                     .Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) - timeSpan);
-                                var endDt = Convert.ToDateTime(strnextStopTime)
+                                var endDt = Convert.ToDateTime(strNextStopTime)
                                     .Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) - timeSpan);
 
                                 GameController.Instance.UIControllerInstance.NextProgrammeTime.text =
