@@ -947,7 +947,7 @@ public class APIhandler : MonoBehaviour
     void Processjson_MovieInfo(string jsonString)
     {
         GameController.Instance.currentMovieInfo = JsonUtility.FromJson<Movie_INFO>(jsonString);
-        GameController.Instance.Call_MovieInfoGetSuccesFully();
+        GameController.Instance.Call_MovieInfoGetSuccessfully();
         GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
 
     }
@@ -1095,16 +1095,16 @@ public class APIhandler : MonoBehaviour
             }
             GameController.Instance.CurrentUserChannels.categories_Seasons[i].Init(GameController.Instance.CurrentUserChannels.available_episodes);
         }
-        GameController.Instance.Default_AvailableSessionCat = GameController.Instance.CurrentUserChannels.categories_Seasons;
+        GameController.Instance.Default_AvailableSeasonCat = GameController.Instance.CurrentUserChannels.categories_Seasons;
         GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
-        if (GameController.Instance.blnShowSeriesnfo && GameController.Instance.CurrentUserChannels.available_episodes.Count > 0)
+        if (GameController.Instance.blnShowSeriesInfo && GameController.Instance.CurrentUserChannels.available_episodes.Count > 0)
         {
             GameController.Instance.ScreenHandlerInstance.OpenCatergotyListPanel("Episode");
         }
         else
-        if (!GameController.Instance.blnShowSeriesnfo)
+        if (!GameController.Instance.blnShowSeriesInfo)
         {
-            GameController.Instance.Call_SeriesInfoGetSuccesFully();
+            GameController.Instance.Call_SeriesInfoGetSuccessfully();
         }
     }
     #endregion

@@ -60,7 +60,7 @@ public class Categorys : MonoBehaviour
             // then the search listener is added again.
             GameController.Instance.UIControllerInstance.SearchMovInputField.onValueChanged.RemoveAllListeners();
             GameController.Instance.UIControllerInstance.SearchMovInputField.text = null;
-            GameController.Instance.ScreenHandlerInstance.AddListnerInputfield("Movie_Stream");
+            GameController.Instance.ScreenHandlerInstance.AddListenerInputfield("Movie_Stream");
             GameController.Instance.ScreenHandlerInstance.CallMovieList(mCategories);
         }
         else if (mType == "LIVE")
@@ -68,7 +68,7 @@ public class Categorys : MonoBehaviour
             GameController.Instance.Default_availableChannel = mCategories.availableChannel;
             GameController.Instance.UIControllerInstance.SearchChannel_Text.onValueChanged.RemoveAllListeners();
             GameController.Instance.UIControllerInstance.SearchChannel_Text.text = null;
-            GameController.Instance.ScreenHandlerInstance.AddListnerInputfield("Live_Stream");
+            GameController.Instance.ScreenHandlerInstance.AddListenerInputfield("Live_Stream");
             GameController.Instance.ScreenHandlerInstance.OpenChannelListPanel(mCategories);
         }
         else if (mType == "SERIES")
@@ -76,7 +76,7 @@ public class Categorys : MonoBehaviour
             GameController.Instance.Default_availableSeries = mCategories.availableChannel_Stream;
             GameController.Instance.UIControllerInstance.SearchSeriesInputField.onValueChanged.RemoveAllListeners();
             GameController.Instance.UIControllerInstance.SearchSeriesInputField.text = null;
-            GameController.Instance.ScreenHandlerInstance.AddListnerInputfield("Series_Stream");
+            GameController.Instance.ScreenHandlerInstance.AddListenerInputfield("Series_Stream");
             GameController.Instance.ScreenHandlerInstance.CallSeriesList(mCategories);
         }
         else if (mType == "EPISODE")
@@ -84,7 +84,7 @@ public class Categorys : MonoBehaviour
             GameController.Instance.Default_availableEpisode = mCategories.availableEpisode;
             GameController.Instance.UIControllerInstance.SearchEpisodeInputField.onValueChanged.RemoveAllListeners();
             GameController.Instance.UIControllerInstance.SearchEpisodeInputField.text = null;
-            GameController.Instance.ScreenHandlerInstance.AddListnerInputfield("Episode");
+            GameController.Instance.ScreenHandlerInstance.AddListenerInputfield("Episode");
             GameController.Instance.ScreenHandlerInstance.CallEpisodeList(mCategories);
         }
         StartCoroutine(GameController.Instance.ScreenHandlerInstance.CheckCurrentSelectedCat(this.gameObject));
@@ -105,8 +105,8 @@ public class Categorys : MonoBehaviour
         GameController.Instance.ScreenHandlerInstance.CurrentCatchupCat = mCatchupChannels;
         GameController.Instance.UIControllerInstance.SearchCatchupInputField.onValueChanged.RemoveAllListeners();
         GameController.Instance.UIControllerInstance.SearchCatchupInputField.text = null;
-        GameController.Instance.ScreenHandlerInstance.AddListnerInputfield("CatchupCategory");
-        GameController.Instance.ScreenHandlerInstance.OpenCatchupCategryListPanel(mCatchupChannels);
+        GameController.Instance.ScreenHandlerInstance.AddListenerInputfield("CatchupCategory");
+        GameController.Instance.ScreenHandlerInstance.OpenCatchupCategoryListPanel(mCatchupChannels);
         StartCoroutine(GameController.Instance.ScreenHandlerInstance.CheckCurrentSelectedCat(this.gameObject));
     }
 

@@ -27,7 +27,7 @@ public class GameController : MonoBehaviour
     [HideInInspector] public List<Categories> Default_categories_LiveStream = new List<Categories>();
     [HideInInspector] public List<Categories> Default_AvailableMovCat = new List<Categories>();
     [HideInInspector] public List<Categories> Default_AvailableSeriesCat = new List<Categories>();
-    [HideInInspector] public List<Categories> Default_AvailableSessionCat = new List<Categories>();
+    [HideInInspector] public List<Categories> Default_AvailableSeasonCat = new List<Categories>();
     [HideInInspector] public List<AvailableChannel> Default_availableChannel = new List<AvailableChannel>();
     [HideInInspector] public List<AvailableChannel_Stream> Default_availableSeries = new List<AvailableChannel_Stream>();
     [HideInInspector] public List<Episode> Default_availableEpisode = new List<Episode>();
@@ -37,7 +37,7 @@ public class GameController : MonoBehaviour
     [HideInInspector] public Episode currentEpisode;
     [HideInInspector] public Movie_INFO currentMovieInfo;
     [HideInInspector] public int channelIndex, MovieIndex;
-    [HideInInspector] public bool IsUpdationCompleted, blnShowMovieInfo, blnShowSeriesnfo;
+    [HideInInspector] public bool IsUpdationCompleted, blnShowMovieInfo, blnShowSeriesInfo;
     [HideInInspector] public string CatchupCatName, currentDeleteUser;
 
     [Header("SETTINGS")]
@@ -81,7 +81,7 @@ public class GameController : MonoBehaviour
         else
         {
             ScreenHandlerInstance.ShowPanel(ScreenHandlerInstance.LoginPanel);
-            UIControllerInstance.ManageUserVisiablity(false);
+            UIControllerInstance.ManageUserVisibility(false);
         }
     }
 
@@ -180,7 +180,7 @@ public class GameController : MonoBehaviour
         DataHandler.SaveFav(favinfo);
     }
 
-    public void Call_MovieInfoGetSuccesFully()
+    public void Call_MovieInfoGetSuccessfully()
     {
         Info info = currentMovieInfo.info;
         ScreenHandlerInstance.MovieName.text = info.name;
@@ -191,7 +191,7 @@ public class GameController : MonoBehaviour
         ScreenHandlerInstance.MovieInfo.SetActive(true);
     }
 
-    public void Call_SeriesInfoGetSuccesFully()
+    public void Call_SeriesInfoGetSuccessfully()
     {
         ScreenHandlerInstance.SeriesName.text = currentAvailableSeries.name;
         ScreenHandlerInstance.SeriesPlot.text = currentAvailableSeries.plot;

@@ -297,7 +297,7 @@ using System.IO;
             GameController.Instance.UIControllerInstance.OnPlayerMovieName.text = item.name;
             GameController.Instance.UMP_Live.Path = CreateLiveVideoURL(item.stream_id.ToString(), "live");
             GameController.Instance.UMP_Live.Play();
-            GameController.Instance.GetComponent<VideoPanelChannel>().StartEpgPrcess(item);
+            GameController.Instance.GetComponent<VideoPanelChannel>().StartEpgProcess(item);
             GameController.Instance.UMP_Live.intCounter = 0;
             // Full screen plays this channel alone; the split-screen slots below stay as they are.
             yield break;
@@ -332,7 +332,7 @@ using System.IO;
             GameController.Instance.MSChannelName1.text = channelInfo1.name;
             GameController.Instance.UMP_MultiScreen1.Path = CreateLiveVideoURL(channelInfo1.stream_id.ToString(), "live");
             GameController.Instance.UMP_MultiScreen1.Play();
-            GameController.Instance.GetComponent<VideoPanelChannel>().StartEpgPrcess(channelInfo1);
+            GameController.Instance.GetComponent<VideoPanelChannel>().StartEpgProcess(channelInfo1);
             GameController.Instance.UMP_MultiScreen1.MS1intCounter = 0;
             GameController.Instance.MSFullScreen1.SetActive(true);
         }
@@ -356,7 +356,7 @@ using System.IO;
             GameController.Instance.MSChannelName2.text = channelInfo2.name;
             GameController.Instance.UMP_MultiScreen2.Path = CreateLiveVideoURL(channelInfo2.stream_id.ToString(), "live");
             GameController.Instance.UMP_MultiScreen2.Play();
-            GameController.Instance.GetComponent<VideoPanelChannel>().StartEpgPrcess(channelInfo2);
+            GameController.Instance.GetComponent<VideoPanelChannel>().StartEpgProcess(channelInfo2);
             GameController.Instance.UMP_MultiScreen2.MS2intCounter = 0;
             GameController.Instance.MSFullScreen2.SetActive(true);
         }
@@ -379,7 +379,7 @@ using System.IO;
             GameController.Instance.MSChannelName3.text = channelInfo3.name;
             GameController.Instance.UMP_MultiScreen3.Path = CreateLiveVideoURL(channelInfo3.stream_id.ToString(), "live");
             GameController.Instance.UMP_MultiScreen3.Play();
-            GameController.Instance.GetComponent<VideoPanelChannel>().StartEpgPrcess(channelInfo3);
+            GameController.Instance.GetComponent<VideoPanelChannel>().StartEpgProcess(channelInfo3);
             GameController.Instance.UMP_MultiScreen3.MS3intCounter = 0;
             GameController.Instance.MSFullScreen3.SetActive(true);
         }
@@ -402,7 +402,7 @@ using System.IO;
             GameController.Instance.MSChannelName4.text = channelInfo4.name;
             GameController.Instance.UMP_MultiScreen4.Path = CreateLiveVideoURL(channelInfo4.stream_id.ToString(), "live");
             GameController.Instance.UMP_MultiScreen4.Play();
-            GameController.Instance.GetComponent<VideoPanelChannel>().StartEpgPrcess(channelInfo4);
+            GameController.Instance.GetComponent<VideoPanelChannel>().StartEpgProcess(channelInfo4);
             GameController.Instance.UMP_MultiScreen4.MS4intCounter = 0;
             GameController.Instance.MSFullScreen4.SetActive(true);
         }

@@ -46,7 +46,7 @@ public class IPTVSeriesItems : InfinityBaseItem
     {
         AvailableChannel_Stream item = SingletonMono<IPTVInfinitySeries>.Instance.TSeries[Index * 4 + itemNo];
         GameController.Instance.currentAvailableSeries = item;
-        GameController.Instance.blnShowSeriesnfo = seasons;
+        GameController.Instance.blnShowSeriesInfo = seasons;
         GameController.Instance.UIControllerInstance.ProgressBar.SetActive(true);
         GameController.Instance.APIhandlerInstance.CallSeriesInfo(item.series_id.ToString());
     }

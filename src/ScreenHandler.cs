@@ -46,7 +46,7 @@ public class ScreenHandler : MonoBehaviour
         GameController.Instance.UIControllerInstance.ProgressBar.SetActive(false);
         GameController.Instance.intMultiScreen = 0;
         GameController.Instance.UIControllerInstance.SetExpDate(GameController.Instance.CurrentUserData.user_info.exp_date);
-        GameController.Instance.UIControllerInstance.ManageUserVisiablity(true);
+        GameController.Instance.UIControllerInstance.ManageUserVisibility(true);
     }
 
     public void ShowManageUser()
@@ -81,7 +81,7 @@ public class ScreenHandler : MonoBehaviour
         else if (type == "Episode")
         {
             Clear(EpisodeList);
-            OpenCategories(EpisodePanel, SeasonList, gc.Default_AvailableSessionCat, c => c.availableEpisode.Count, "EPISODE");
+            OpenCategories(EpisodePanel, SeasonList, gc.Default_AvailableSeasonCat, c => c.availableEpisode.Count, "EPISODE");
         }
         else if (type == "Catchup")
         {
@@ -148,7 +148,7 @@ public class ScreenHandler : MonoBehaviour
     /// <summary>
     /// The search field of the list of that type filters it by name as the user types.
     /// </summary>
-    public void AddListnerInputfield(string type)
+    public void AddListenerInputfield(string type)
     {
         GameController gc = GameController.Instance;
         UIController ui = gc.UIControllerInstance;
@@ -182,7 +182,7 @@ public class ScreenHandler : MonoBehaviour
         }
         else if (type == "CatchupCategory")
         {
-            ui.SearchCatchupInputField.onValueChanged.AddListener(text => OpenCatchupCategryListPanel(CurrentCatchupCat.FindAll(x => Matches(x.name, text))));
+            ui.SearchCatchupInputField.onValueChanged.AddListener(text => OpenCatchupCategoryListPanel(CurrentCatchupCat.FindAll(x => Matches(x.name, text))));
         }
     }
 
@@ -225,7 +225,7 @@ public class ScreenHandler : MonoBehaviour
             api.StartCoroutine(api.Epg());
     }
 
-    public void OpenCatchupCategryListPanel(List<AvailableChannel> channels)
+    public void OpenCatchupCategoryListPanel(List<AvailableChannel> channels)
     {
         GameController.Instance.UIControllerInstance.CatchupChannelHeading.text = GameController.Instance.CatchupCatName;
         Clear(CatchupChannelList);

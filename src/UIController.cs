@@ -200,7 +200,7 @@ public class UIController : MonoBehaviour
         return dateTime;
     }
 
-    public void ManageUserVisiablity(bool flag)
+    public void ManageUserVisibility(bool flag)
     {
         ManageUserBTN.SetActive(flag);
         ManageUserBTNClient.SetActive(flag);
@@ -272,11 +272,11 @@ public class UIController : MonoBehaviour
                 playerToolsMovies.SetActive(true);
 
             playerUpperPanel.SetActive(true);
-            InvokeToolPnael();
+            InvokeToolPanel();
         }
     }
 
-    public void InvokeToolPnael()
+    public void InvokeToolPanel()
     {
         // Hides the tools about ten seconds after showing them: first tick at five seconds, then
         // once a second until the count passes five.

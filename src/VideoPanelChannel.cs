@@ -149,7 +149,7 @@ public class VideoPanelChannel : MonoBehaviour {
     /// This loads the guide once immediately, then starts the per-second tick for whichever screen
     /// ScreenNo selects. A ScreenNo outside 0–4 loads the guide but starts no tick.
     /// </summary>
-    public void StartEpgPrcess(AvailableChannel mChannel) {
+    public void StartEpgProcess(AvailableChannel mChannel) {
         StartCoroutine(SetEpg(mChannel));
         if (PlayerPrefs.GetInt("ScreenNo") == 0) {
             // InvokeRepeating looks the method up by its string name, so renaming a SetEpgSeek

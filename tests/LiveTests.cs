@@ -113,21 +113,21 @@ public class LiveTests : SceneTest
     {
         VideoPanelChannel video = Game.GetComponent<VideoPanelChannel>();
         Game.UIControllerInstance.NowPlaying.text = "before";
-        video.StartEpgPrcess(Guide((-60, 60, "Only")));
+        video.StartEpgProcess(Guide((-60, 60, "Only")));
         Assert.Equal("before", Game.UIControllerInstance.NowPlaying.text);
 
-        video.StartEpgPrcess(new AvailableChannel { name = "None", epg_channel_id = null });
+        video.StartEpgProcess(new AvailableChannel { name = "None", epg_channel_id = null });
         Assert.Equal("No EPG found", Game.UIControllerInstance.NowPlaying.text);
         Assert.Equal("00:00/00:00", Game.UIControllerInstance.NowProgrammeTime.text);
         Assert.False(Game.UIControllerInstance.objNowPlaying.activeSelf);
 
         while (DateTime.UtcNow.Millisecond > 300)
             Thread.Sleep(20);
-        video.StartEpgPrcess(Guide((-60, 0, "Earlier"), (0, 60, "Later"), (60, 120, "Last")));
+        video.StartEpgProcess(Guide((-60, 0, "Earlier"), (0, 60, "Later"), (60, 120, "Last")));
         Assert.Equal("Earlier", Game.UIControllerInstance.NowPlaying.text);
         Assert.Equal("Later", Game.UIControllerInstance.nextProgramme.text);
 
-        video.StartEpgPrcess(Guide((-600, 2, "Ending"), (2, 600, "Following"), (600, 1200, "Last")));
+        video.StartEpgProcess(Guide((-600, 2, "Ending"), (2, 600, "Following"), (600, 1200, "Last")));
         Assert.Equal("Ending", Game.UIControllerInstance.NowPlaying.text);
         Thread.Sleep(3000);
         Host.Run(3);
