@@ -22,7 +22,7 @@ public class GameController : MonoBehaviour
     [HideInInspector] public FAVDATA CurrentFavData;
     [HideInInspector] public EPGDATA CurrentEPGData;
     [HideInInspector] public Categories CurrentCategories;
-    [HideInInspector] public List<programme> EpgPrograme = new List<programme>();
+    [HideInInspector] public List<programme> EpgProgramme = new List<programme>();
 
     [HideInInspector] public List<Categories> Default_categories_LiveStream = new List<Categories>();
     [HideInInspector] public List<Categories> Default_AvailableMovCat = new List<Categories>();

@@ -275,7 +275,7 @@ public class ScreenHandler : MonoBehaviour
     {
         EpgPanel.SetActive(true);
         Clear(EpgList);
-        foreach (programme prog in GameController.Instance.EpgPrograme)
+        foreach (programme prog in GameController.Instance.EpgProgramme)
         {
             Instantiate(EpgTemplatePrefab, EpgList.transform).GetComponent<EpgTemplate>().Init(LocalTime(prog.start) + " - " + LocalTime(prog.stop) + "  " + prog.title, EpgFont);
         }

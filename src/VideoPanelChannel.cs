@@ -176,7 +176,7 @@ public class VideoPanelChannel : MonoBehaviour {
         try {
             // The previous channel's entries are cleared, and the FindAll result below replaces
             // the list. Sliders are reset first so a failed parse leaves them at 0.
-            GameController.Instance.EpgPrograme.Clear();
+            GameController.Instance.EpgProgramme.Clear();
             GameController.Instance.UIControllerInstance.LiveSlider.value = 0;
             // Only the split-screen slider for the active ScreenNo is reset. The main LiveSlider
             // above is always reset.
@@ -195,16 +195,16 @@ public class VideoPanelChannel : MonoBehaviour {
 
             // Entries are matched by epg_channel_id. Their order in the guide data decides which
             // one is "now" when times overlap.
-            GameController.Instance.EpgPrograme =
+            GameController.Instance.EpgProgramme =
                 GameController.Instance.CurrentEPGData.epgProgramme.FindAll(x =>
                     x.channel == mChannel.epg_channel_id);
 
-            if (GameController.Instance.EpgPrograme.Count > 0) {
+            if (GameController.Instance.EpgProgramme.Count > 0) {
                 // The loop stops one short of the end because entry i+1 is read as the next
                 // programme. The last entry is therefore only ever shown as "next", never matched
                 // as "now". With a single entry the loop body never runs, so the labels keep
                 // whatever they showed before.
-                for (var i = 0; i < GameController.Instance.EpgPrograme.Count - 1; i++) {
+                for (var i = 0; i < GameController.Instance.EpgProgramme.Count - 1; i++) {
                     strCurStartTime = "";
                     strCurStopTime = "";
                     strNextStartTime = "";
@@ -212,19 +212,19 @@ public class VideoPanelChannel : MonoBehaviour {
                     // Each start/stop value must be "timestamp offset" separated by a space. Index
                     // [0] is the timestamp and [1] is the offset. A value without a space throws
                     // IndexOutOfRange, which the catch below shows as a toast.
-                    strCurStartTime = GameController.Instance.EpgPrograme[i].start.Split(' ')[0];
-                    strCurStopTime = GameController.Instance.EpgPrograme[i].stop.Split(' ')[0];
+                    strCurStartTime = GameController.Instance.EpgProgramme[i].start.Split(' ')[0];
+                    strCurStopTime = GameController.Instance.EpgProgramme[i].stop.Split(' ')[0];
 
                     // get time span
-                    strCurStartTimeSpan = GameController.Instance.EpgPrograme[i].start.Split(' ')[1];
+                    strCurStartTimeSpan = GameController.Instance.EpgProgramme[i].start.Split(' ')[1];
                     // The offset text is split into sign+hours (first 3 chars) and minutes (next
                     // 2), the minutes taking the sign too. "+0100" gives "+01" → 1 hour and "00" →
                     // 0 minutes; "-0330" gives −3 hours and −30 minutes.
                     var timeSpan = new TimeSpan(int.Parse(strCurStartTimeSpan.Substring(0, 3)),
                         int.Parse(strCurStartTimeSpan.Substring(0, 1) + strCurStartTimeSpan.Substring(3, 2)), 0);
 
-                    strNextStartTime = GameController.Instance.EpgPrograme[i + 1].start.Split(' ')[0];
-                    strNextStopTime = GameController.Instance.EpgPrograme[i + 1].stop.Split(' ')[0];
+                    strNextStartTime = GameController.Instance.EpgProgramme[i + 1].start.Split(' ')[0];
+                    strNextStopTime = GameController.Instance.EpgProgramme[i + 1].stop.Split(' ')[0];
 
                     // Both sides are fixed-width 14-digit yyyyMMddHHmmss numbers, so numeric order
                     // matches time order, and a double holds 14-digit integers exactly. "Now" is
@@ -265,7 +265,7 @@ public class VideoPanelChannel : MonoBehaviour {
                             // An empty title shows the placeholder and hides the block. The
                             // sliders are left at the 0 set at the top, so the per-second tick
                             // does not advance them.
-                            if (string.IsNullOrEmpty(GameController.Instance.EpgPrograme[i].title)) {
+                            if (string.IsNullOrEmpty(GameController.Instance.EpgProgramme[i].title)) {
                                 GameController.Instance.UIControllerInstance.NowPlaying.text =
                                     "No EPG found";
                                 GameController.Instance.UIControllerInstance.NowProgrammeTime.text =
@@ -296,7 +296,7 @@ public class VideoPanelChannel : MonoBehaviour {
                             }
                             else {
                                 GameController.Instance.UIControllerInstance.NowPlaying.text =
-                                    GameController.Instance.EpgPrograme[i].title;
+                                    GameController.Instance.EpgProgramme[i].title;
 
                                 // This moves guide wall-clock time to device local time by adding
                                 // (local offset − guide offset). With a guide offset of +01:00 on
@@ -328,7 +328,7 @@ public class VideoPanelChannel : MonoBehaviour {
 
                                 if (PlayerPrefs.GetInt("ScreenNo") == 1) {
                                     GameController.Instance.MS1NowPlaying.text =
-                                        GameController.Instance.EpgPrograme[i].title;
+                                        GameController.Instance.EpgProgramme[i].title;
                                     GameController.Instance.MS1NowProgrammeTime.text =
                                         startDt.ToString("HH:mm") + " / " + endDt.ToString("HH:mm");
                                     GameController.Instance.MS1NowProgrammeTime.gameObject.SetActive(true);
@@ -339,7 +339,7 @@ public class VideoPanelChannel : MonoBehaviour {
                                 }
                                 else if (PlayerPrefs.GetInt("ScreenNo") == 2) {
                                     GameController.Instance.MS2NowPlaying.text =
-                                        GameController.Instance.EpgPrograme[i].title;
+                                        GameController.Instance.EpgProgramme[i].title;
                                     GameController.Instance.MS2NowProgrammeTime.text =
                                         startDt.ToString("HH:mm") + " / " + endDt.ToString("HH:mm");
                                     GameController.Instance.MS2NowProgrammeTime.gameObject.SetActive(true);
@@ -350,7 +350,7 @@ public class VideoPanelChannel : MonoBehaviour {
                                 }
                                 else if (PlayerPrefs.GetInt("ScreenNo") == 3) {
                                     GameController.Instance.MS3NowPlaying.text =
-                                        GameController.Instance.EpgPrograme[i].title;
+                                        GameController.Instance.EpgProgramme[i].title;
                                     GameController.Instance.MS3NowProgrammeTime.text =
                                         startDt.ToString("HH:mm") + " / " + endDt.ToString("HH:mm");
                                     GameController.Instance.MS3NowProgrammeTime.gameObject.SetActive(true);
@@ -361,7 +361,7 @@ public class VideoPanelChannel : MonoBehaviour {
                                 }
                                 else if (PlayerPrefs.GetInt("ScreenNo") == 4) {
                                     GameController.Instance.MS4NowPlaying.text =
-                                        GameController.Instance.EpgPrograme[i].title;
+                                        GameController.Instance.EpgProgramme[i].title;
                                     GameController.Instance.MS4NowProgrammeTime.text =
                                         startDt.ToString("HH:mm") + " / " + endDt.ToString("HH:mm");
                                     GameController.Instance.MS4NowProgrammeTime.gameObject.SetActive(true);
@@ -375,7 +375,7 @@ public class VideoPanelChannel : MonoBehaviour {
 
                             // Same handling for the next programme. The sliders only follow the
                             // current programme, so nothing here touches them.
-                            if (string.IsNullOrEmpty(GameController.Instance.EpgPrograme[i + 1].title)) {
+                            if (string.IsNullOrEmpty(GameController.Instance.EpgProgramme[i + 1].title)) {
                                 GameController.Instance.UIControllerInstance.nextProgramme.text =
                                     "No EPG found";
                                 GameController.Instance.UIControllerInstance.NextProgrammeTime.text =
@@ -406,7 +406,7 @@ public class VideoPanelChannel : MonoBehaviour {
                             }
                             else {
                                 GameController.Instance.UIControllerInstance.nextProgramme.text =
-                                    GameController.Instance.EpgPrograme[i + 1].title;
+                                    GameController.Instance.EpgProgramme[i + 1].title;
 
                                 var startDt = Convert.ToDateTime(strNextStartTime)
                                     .Add(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) - timeSpan);
@@ -418,28 +418,28 @@ public class VideoPanelChannel : MonoBehaviour {
                                 GameController.Instance.UIControllerInstance.objNextPlaying.SetActive(true);
                                 if (PlayerPrefs.GetInt("ScreenNo") == 1) {
                                     GameController.Instance.MS1nextProgramme.text =
-                                        GameController.Instance.EpgPrograme[i + 1].title;
+                                        GameController.Instance.EpgProgramme[i + 1].title;
                                     GameController.Instance.MS1NextProgrammeTime.text =
                                         startDt.ToString("HH:mm") + " / " + endDt.ToString("HH:mm");
                                     GameController.Instance.MS1NextProgrammeTime.gameObject.SetActive(true);
                                 }
                                 else if (PlayerPrefs.GetInt("ScreenNo") == 2) {
                                     GameController.Instance.MS2nextProgramme.text =
-                                        GameController.Instance.EpgPrograme[i + 1].title;
+                                        GameController.Instance.EpgProgramme[i + 1].title;
                                     GameController.Instance.MS2NextProgrammeTime.text =
                                         startDt.ToString("HH:mm") + " / " + endDt.ToString("HH:mm");
                                     GameController.Instance.MS2NextProgrammeTime.gameObject.SetActive(true);
                                 }
                                 else if (PlayerPrefs.GetInt("ScreenNo") == 3) {
                                     GameController.Instance.MS3nextProgramme.text =
-                                        GameController.Instance.EpgPrograme[i + 1].title;
+                                        GameController.Instance.EpgProgramme[i + 1].title;
                                     GameController.Instance.MS3NextProgrammeTime.text =
                                         startDt.ToString("HH:mm") + " / " + endDt.ToString("HH:mm");
                                     GameController.Instance.MS3NextProgrammeTime.gameObject.SetActive(true);
                                 }
                                 else if (PlayerPrefs.GetInt("ScreenNo") == 4) {
                                     GameController.Instance.MS4nextProgramme.text =
-                                        GameController.Instance.EpgPrograme[i + 1].title;
+                                        GameController.Instance.EpgProgramme[i + 1].title;
                                     GameController.Instance.MS4NextProgrammeTime.text =
                                         startDt.ToString("HH:mm") + " / " + endDt.ToString("HH:mm");
                                     GameController.Instance.MS4NextProgrammeTime.gameObject.SetActive(true);
