@@ -46,7 +46,7 @@ using System.IO;
         {
             base.Reload(_infinity, _index);
 
-            // Pending poster loads from the row's previous index are stopped first, so a late
+            // Pending icon loads from the row's previous index are stopped first, so a late
             // download cannot paint an old channel's icon onto a recycled tile.
             StopAllCoroutines();
             total = SingletonMono<IPTVInfinityLive>.Instance.GetTotalItem();
